@@ -36,10 +36,10 @@ namespace Subassembly
             var templateFolder = Path.GetDirectoryName(Application.ExecutablePath);
             var templateDllFile = Path.Combine(templateFolder, "ProxyDllTemplate.tpl");
 
-            var newlyFlaged = false;
+            var createProxy = false;
 
             if (!File.Exists(proxyDllFile))
-                newlyFlaged = true;
+                createProxy = true;
             else
             {
                 if (File.Exists(templateDllFile))
@@ -47,7 +47,7 @@ namespace Subassembly
                     var lwtProxy = File.GetLastWriteTime(proxyDllFile);
                     var lwtTemplate = File.GetLastWriteTime(templateDllFile);
                     if (lwtProxy < lwtTemplate)
-                        newlyFlaged = true;
+                        createProxy = true;
                 }
                 else
                 {
@@ -55,7 +55,7 @@ namespace Subassembly
                     // In this case, we have to use the existing proxy dll file.
                 }
             }
-            if (newlyFlaged)
+            if (createProxy)
             {
                 // Create proxy dll.
                 var fileText = File.ReadAllText(templateDllFile);
