@@ -80,17 +80,17 @@ namespace Subassembly
             try
             {
                 // Create instance of class in dll.
-                var _subassemblyAssembly = Assembly.LoadFrom(dllFile);
-                Type _subassemblyType = _subassemblyAssembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_1_Zeile_2_2_V2020", true);
+                var subassemblyAssembly = Assembly.LoadFrom(dllFile);
+                Type subassemblyType = subassemblyAssembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_1_Zeile_2_2_V2020", true);
 
                 // Get methods.
-                _DrawMethod = _subassemblyType.GetMethod("Draw");
-                _GetLogicalNamesMethod = _subassemblyType.GetMethod("GetLogicalNames");
-                _GetInputParametersMethod = _subassemblyType.GetMethod("GetInputParameters");
-                _GetOutputParametersMethod = _subassemblyType.GetMethod("GetOutputParameters");
+                _DrawMethod = subassemblyType.GetMethod("Draw");
+                _GetLogicalNamesMethod = subassemblyType.GetMethod("GetLogicalNames");
+                _GetInputParametersMethod = subassemblyType.GetMethod("GetInputParameters");
+                _GetOutputParametersMethod = subassemblyType.GetMethod("GetOutputParameters");
 
                 // Create instance of Subassembly Express
-                _subassemblyProxy = Activator.CreateInstance(_subassemblyType);
+                _subassemblyProxy = Activator.CreateInstance(subassemblyType);
             }
             catch (Exception)
             {
